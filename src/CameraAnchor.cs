@@ -1,0 +1,25 @@
+using UnityEngine;
+
+/// <summary>
+/// Registers its transform as a weighted camera puller on enable and asks for its removal on
+/// disable.
+/// </summary>
+public class CameraAnchor : MonoBehaviour
+{
+    [SerializeField] private float weight;
+
+    void Start()
+    {
+        CameraRig.AddAnchor(transform, weight);
+    }
+
+    void OnEnable()
+    {
+        CameraRig.AddAnchor(transform, weight);
+    }
+
+    void OnDisable()
+    {
+        CameraRig.TryRemoveAnchor(transform);
+    }
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no behaviour yet.
+/// </summary>
+public class GameScreenManager : MonoBehaviour
+{
+    
+    void Start()
+    {
+        
+
+    }
+
+    void Update()
+    {
+        
+    }
+}

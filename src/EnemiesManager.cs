@@ -78,3 +78,13 @@ public class EnemiesManager : MonoBehaviour
         EnemiesDied++;
     }
 }
+
+/// <summary>
+/// An enemy prefab registered under the name that enemy groups spawn it by.
+/// </summary>
+[Serializable]
+public class EnemySettings
+{
+    public string name;
+    public GameObject prefab;
+}

@@ -174,3 +174,38 @@ public class ProceduralFence : MonoBehaviour
         boxCollider.center = Vector3.zero;
     }
 }
+
+/// <summary>
+/// One wall between two points.
+/// </summary>
+[System.Serializable]
+public class ProceduralWallParams
+{
+    public string name;
+    public Transform pointA;
+    public Transform pointB;
+    public ProceduralFenceMeshModifier modifiers = new ProceduralFenceMeshModifier();
+    public bool generateCollisions;
+}
+
+/// <summary>
+/// Offset applied to every segment in its own space; rotation is in degrees.
+/// </summary>
+[System.Serializable]
+public class ProceduralFenceMeshModifier
+{
+    public Vector3 translation;
+    public Vector3 rotation;
+    public Vector3 scale = Vector3.one;
+}
+
+/// <summary>
+/// Size of the box collider made for each wall.
+/// </summary>
+[System.Serializable]
+public class ProceduralFenceCollisionsSettings
+{
+    public float thickness;
+    public float height;
+    public float verticalOffset;
+}

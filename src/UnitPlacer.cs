@@ -193,3 +193,15 @@ public class UnitPlacer : MonoBehaviour
         currentIcon = 0;
     }
 }
+
+/// <summary>
+/// One shop entry: its icon, the preview dragged over the map, the unit placed and its price.
+/// </summary>
+[Serializable]
+public class UnitItem
+{
+    public RectTransform icon;
+    public UnitPreviewModel previewModel;
+    public GameObject itemModel;
+    public int price;
+}

@@ -8,11 +8,6 @@ public class CameraAnchor : MonoBehaviour
 {
     [SerializeField] private float weight;
 
-    void Start()
-    {
-        CameraRig.AddAnchor(transform, weight);
-    }
-
     void OnEnable()
     {
         CameraRig.AddAnchor(transform, weight);

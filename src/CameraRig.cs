@@ -95,15 +95,15 @@ public class CameraRig : MonoBehaviour
                 continue;
 
             // Only the first matching puller is faded out.
-            Instance.StartCoroutine(Instance.SmoothRemoveAnchor(i, 1));
+            Instance.StartCoroutine(Instance.SmoothRemoveAnchor(Instance.pullers[i], 1));
             break;
         }
     }
 
     /// <summary>
-    /// Fades the weight toward zero over the given duration, then removes the puller by index.
+    /// Fades the weight toward zero over the given duration, then removes the puller.
     /// </summary>
-    IEnumerator SmoothRemoveAnchor(int pullerID, float duration)
+    IEnumerator SmoothRemoveAnchor(CameraPuller puller, float duration)
     {
         float time = 0;
         while (time < duration)
@@ -111,12 +111,10 @@ public class CameraRig : MonoBehaviour
             time += Time.deltaTime;
             // Lerping from the current weight with a rising fraction makes the fade ease out,
             // reaching zero once time reaches duration.
-            pullers[pullerID].weight = Mathf.Lerp(pullers[pullerID].weight, 0, time / duration);
+            puller.weight = Mathf.Lerp(puller.weight, 0, time / duration);
             yield return null;
         }
-        // The index was taken at start, so a list change during the fade shifts which entry this
-        // removes.
-        pullers.RemoveAt(pullerID);
+        pullers.Remove(puller);
     }
 
     // VIRTUAL CAMERA OFFSET

@@ -2,7 +2,7 @@
  * Shows dialogs one screen at a time. StartDialog opens the panel, and each E press while the
  * panel is visible calls NextScreen. UpdateScreen shows the matching expression, text and answer
  * until the texts run out. EndDialog then hides the panel and resets the index. Other scripts
- * reach it through the static instance, which is assigned in Start.
+ * reach it through the static instance, which is assigned in Awake.
  */
 using TMPro;
 using UnityEngine;
@@ -35,7 +35,7 @@ public class DialogScreensManager : MonoBehaviour
 
     bool firstGame = true;
 
-    void Start()
+    void Awake()
     {
         instance = this;
     }

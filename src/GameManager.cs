@@ -88,6 +88,7 @@ public class GameManager : MonoBehaviour
 
         var map = Instantiate(currentLevelProfile.mapPrefab);
         Credits = currentLevelProfile.startingCredits;
+        creditsLabel.text = $"${Credits}";
 
         waveDisplayLabel.text = "";
         enemiesRemainingLabel.text = "";
@@ -169,13 +170,12 @@ public class GameManager : MonoBehaviour
         // Stops spawners still running so leftovers from a finished wave do not keep spawning.
         Instance.enemySpawnCoroutines.ForEach(x => Instance.StopCoroutine(x));
         Instance.enemiesRemainingLabelAnimator.SetTrigger(enemiesRemainingLabelAnimOnWaveEnd);
+        Instance.nextWaveButton.SetActive(true);
 
         if (Instance.currentWave == Instance.WaveCount)
         {
             LevelComplete();
         }
-
-        Instance.nextWaveButton.SetActive(true);
     }
 
     static void LevelComplete()

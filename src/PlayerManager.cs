@@ -1,7 +1,7 @@
 /*
  * Holds player health, reachable through the static instance set in Awake. TakeDamage keeps health
- * at zero or above and starts the defeat dialog when damage exceeds the remaining health. It
- * starts the damage dialog only on the first hit.
+ * at zero or above and loses the level through GameManager.LevelLost when damage exceeds the
+ * remaining health. It starts the damage dialog only on the first hit.
  */
 using TMPro;
 using UnityEngine;
@@ -40,6 +40,6 @@ public class PlayerManager : MonoBehaviour, IDamagable
 
     private void Defeat()
     {
-        DialogScreensManager.instance.StartDialog(DialogScreensManager.instance.defeatDialog);
+        GameManager.LevelLost();
     }
 }

@@ -146,6 +146,9 @@ public class UnitPlacer : MonoBehaviour
         {
             RectTransform icon = icons[i];
 
+            // Icons of units the level does not offer are hidden and cannot be grabbed.
+            if (!icon.gameObject.activeSelf) continue;
+
             // Unaffordable icons are dimmed and skipped, so they can never be grabbed.
             if (items[i].price > GameManager.Credits)
             {

@@ -32,6 +32,8 @@ public static class Scenes
 
     public static void Game()
     {
+        // The game manager comes first, so its Start runs before the other managers' Start.
+        var gameManager = Make("Game Manager").AddComponent<GameManager>();
         // The camera looks straight down: screen x runs along world x, screen y along world z,
         // about 23.4 pixels a unit, with the screen's centre on the origin.
         var camera = Make("Main Camera", null, 0, 40, 0);
@@ -165,7 +167,7 @@ public static class Scenes
         var nextWave = Button("Next Wave", GameManager.StartNextWave);
         var waveLabel = Label("Wave", null);
         var remaining = Label("Counter", null);
-        Make("Game Manager").AddComponent<GameManager>().Set("creditsLabel", Label("Credits", null)).Set("profiles", levels)
+        gameManager.Set("creditsLabel", Label("Credits", null)).Set("profiles", levels)
             .Set("nextWaveButton", nextWave).Set("nextWaveButtonLabel", Label("Next Wave Label", nextWave.transform))
             .Set("enemiesRemainingLabel", remaining).Set("enemiesRemainingLabelAnimator", remaining.gameObject.AddComponent<Animator>())
             .Set("waveDisplayLabel", waveLabel).Set("waveDisplayLabelAnimator", waveLabel.gameObject.AddComponent<Animator>());

@@ -169,6 +169,7 @@ public class GameManager : MonoBehaviour
 
         // Stops spawners still running so leftovers from a finished wave do not keep spawning.
         Instance.enemySpawnCoroutines.ForEach(x => Instance.StopCoroutine(x));
+        Instance.enemyGroupsToSpawn.Clear();
         Instance.enemiesRemainingLabelAnimator.SetTrigger(enemiesRemainingLabelAnimOnWaveEnd);
         Instance.nextWaveButton.SetActive(true);
 

@@ -225,7 +225,8 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         public static string path = System.IO.Path.Combine( // HOST
-            Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "tower-defence", "prefs.txt");
+            Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create),
+            "tower-defence", "prefs.txt");
 
         private static Dictionary<string, int> Load() => System.IO.File.Exists(path)
             ? System.IO.File.ReadAllLines(path).Select(l => l.Split('=')).ToDictionary(p => p[0], p => int.Parse(p[1]))

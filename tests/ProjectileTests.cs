@@ -42,7 +42,7 @@ public class ProjectileTests : Play
         var above = Shell(0, new Vector3(0, 50, 0));
         above.Launch(new Vector3(0, 60, 0));
 
-        Assert.Equal(Vector3.forward, Quaternion.Euler(0, -90, 0) * far.transform.forward);
+        Assert.Equal(new Vector3(1, 0, 0), far.transform.forward);
         Assert.Equal(Vector3.up, above.transform.forward);
     }
 

@@ -184,10 +184,11 @@ namespace UnityEngine
                 c.gameObject.components.Remove(c);
                 return;
             }
-            var tree = Tree((GameObject)target).ToList();
+            var root = ((GameObject)target).transform;
+            var tree = Tree(root.gameObject).ToList();
             tree.SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList().ForEach(Sleep);
             // The parent link stays, so a dead object's last position can still be read.
-            ((GameObject)target).transform.parent?.children.Remove(((GameObject)target).transform);
+            root.parent?.children.Remove(root);
             foreach (var g in tree)
             {
                 g.destroyed = true;

@@ -67,15 +67,16 @@ namespace UnityEngine.Splines
         private float distance;
         private bool playing;
 
-        private float Length()
-        {
-            var p = Container ? Container.World() : new List<Vector3>();
-            return p.Zip(p.Skip(1), Vector3.Distance).Sum();
-        }
+        private float Length() => Length(Container ? Container.World() : new List<Vector3>());
+        private static float Length(List<Vector3> p) => p.Zip(p.Skip(1), Vector3.Distance).Sum();
 
         public float NormalizedTime
         {
-            get => Length() > 0 ? distance / Length() : 0;
+            get
+            {
+                float length = Length();
+                return length > 0 ? distance / length : 0;
+            }
             set => distance = value * Length();
         }
 
@@ -85,8 +86,8 @@ namespace UnityEngine.Splines
         private void Update()
         {
             if (!playing || !Container) return;
-            distance = Math.Min(distance + MaxSpeed * Time.deltaTime, Length());
             var p = Container.World();
+            distance = Math.Min(distance + MaxSpeed * Time.deltaTime, Length(p));
             float left = distance;
             for (int i = 1; i < p.Count; i++)
             {

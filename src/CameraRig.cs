@@ -45,10 +45,11 @@ public class CameraRig : MonoBehaviour
         float totalWeight = 0;
 
         // Each puller adds position times weight, so a weight of 2 pulls twice as hard as a weight
-        // of 1.
+        // of 1. A destroyed target pulls from where it was last seen while it fades out.
         foreach (CameraPuller target in pullers)
         {
-            centroid += target.target.position * target.weight;
+            if (target.target != null) target.position = target.target.position;
+            centroid += target.position * target.weight;
             totalWeight += target.weight;
         }
 
@@ -144,4 +145,5 @@ class CameraPuller
 {
     public Transform target;
     public float weight;
+    public Vector3 position;
 }

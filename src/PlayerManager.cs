@@ -1,6 +1,6 @@
 /*
  * Holds player health, reachable through the static instance set in Awake. TakeDamage keeps health
- * at zero or above and loses the level through GameManager.LevelLost when damage exceeds the
+ * at zero or above and loses the level through GameManager.LevelLost when damage reaches the
  * remaining health. It starts the damage dialog only on the first hit.
  */
 using TMPro;
@@ -20,7 +20,7 @@ public class PlayerManager : MonoBehaviour, IDamagable
 
     public void TakeDamage(float damage)
     {
-        if (health - damage >= 0)
+        if (health - damage > 0)
         {
             health -= damage;
         }

@@ -32,7 +32,7 @@ public class ProceduralFence : MonoBehaviour
     {
         // Matrices are built once; moving the points later does not update the walls.
         GenerateWalls();
-        GenerateCollisions();
+        if (AutoGenerateCollisions) GenerateCollisions();
     }
 
     private Matrix4x4 ConstructModifiersMatrix(ProceduralFenceMeshModifier modifier)
@@ -140,10 +140,10 @@ public class ProceduralFence : MonoBehaviour
 
     private void GenerateCollisions()
     {
-        // Collider creation reads the points without the null checks GenerateWall uses.
+        // Like GenerateWall, a wall missing a point is skipped.
         foreach (var wall in walls)
         {
-            if (wall.generateCollisions)
+            if (wall.generateCollisions && wall.pointA != null && wall.pointB != null)
                 GenerateCollider(
                     wall.pointA.position,
                     wall.pointB.position,

@@ -1,7 +1,7 @@
 /*
  * Tints a placement preview and tracks whether it touches a unit. SetValid and SetInvalid swap the
  * material on every child mesh, while trigger enter and exit events from colliders on unitsLayer
- * set Overlapping.
+ * count the units touched, and Overlapping holds while any is.
  */
 using UnityEngine;
 
@@ -16,6 +16,7 @@ public class UnitPreviewModel : MonoBehaviour
     /// </summary>
     private MeshRenderer[] meshes;
     public bool Overlapping { get; private set; }
+    private int overlappedUnits;
 
     private void Start()
     {
@@ -39,12 +40,12 @@ public class UnitPreviewModel : MonoBehaviour
         // A collider on layer 8 gives bit 256, and the test passes only when that bit is set in
         // unitsLayer.
         if ((1 << other.gameObject.layer & unitsLayer) != 0)
-            Overlapping = true;
+            Overlapping = ++overlappedUnits > 0;
     }
 
     private void OnTriggerExit(Collider other)
     {
         if ((1 << other.gameObject.layer & unitsLayer) != 0)
-            Overlapping = false;
+            Overlapping = --overlappedUnits > 0;
     }
 }

@@ -70,9 +70,10 @@ public class CameraAndFenceTests : Play
         {
             var (a, b) = (new GameObject("A"), new GameObject("B"));
             b.transform.position = new Vector3(5.4f, 0, 0);
-            var wall = new ProceduralWallParams { pointA = a.transform, pointB = b.transform };
+            var wall = new ProceduralWallParams { name = "Closed", pointA = a.transform, pointB = b.transform, generateCollisions = true };
             wall.modifiers.translation = new Vector3(0, 1, 0);
-            new GameObject("Fence").AddComponent<ProceduralFence>().Set("walls", new[] { wall })
+            var open = new ProceduralWallParams { name = "Open", pointA = a.transform, generateCollisions = true };
+            new GameObject("Fence").AddComponent<ProceduralFence>().Set("walls", new[] { open, wall })
                 .Set("wallMesh", new Mesh()).Set("wallMaterial", new Material()).Set("applyModifiers", true);
         });
 
@@ -81,6 +82,8 @@ public class CameraAndFenceTests : Play
         Assert.Equal(new[] { 0.54f, 1.62f, 2.7f, 3.78f, 4.86f }, Graphics.drawn.Select(m => (float)System.Math.Round(m[0, 3], 2)));
         Assert.All(Graphics.drawn, m => Assert.Equal(1.08f, m.lossyScale.z, 3));
         Assert.All(Graphics.drawn, m => Assert.Equal(1, m[1, 3], 3));
+        // A wall missing a point gets neither segments nor a collider, and the next wall still gets one.
+        Assert.Equal(new[] { "[Closed] Collider" }, All<BoxCollider>().Select(c => c.name));
     }
 
     [Fact]

@@ -29,6 +29,15 @@ public class TowerTests : Play
         Run("up");
         Assert.Single(All<Unit>());
         Assert.Equal(100, GameManager.Credits);
+
+        // Moving off one of two touched units still overlaps the other.
+        Drag(CauldronIcon, 11, -1.5f);
+        Drag(CauldronIcon, 11, 1.5f);
+        GameManager.GetCredits(40);
+        Run($"mouse {CauldronIcon} 60", "down", MouseAt(11, 0), MouseAt(9.5f, 1));
+        Assert.True(Tinted("invalidMaterial"));
+        Run("up");
+        Assert.Equal(60, GameManager.Credits);
     }
 
     [Fact]

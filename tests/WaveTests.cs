@@ -86,7 +86,7 @@ public class WaveTests : Play
         PlayerManager.instance.TakeDamage(60);
         Assert.Contains("Speaker: They got through! Keep them off the road.", Run("wait 0.1"));
         Run("key E");
-        PlayerManager.instance.TakeDamage(60);
+        PlayerManager.instance.TakeDamage(40);
         var shown = Run("wait 5");
 
         Assert.Equal(0, PlayerManager.instance.health);

@@ -15,7 +15,7 @@ public class UnitPreviewModel : MonoBehaviour
     /// This array is filled in Start, so SetValid and SetInvalid work only after Start has run.
     /// </summary>
     private MeshRenderer[] meshes;
-    public bool Overlapping { get; private set; }
+    public bool Overlapping => overlappedUnits > 0;
     private int overlappedUnits;
 
     private void Start()
@@ -40,12 +40,12 @@ public class UnitPreviewModel : MonoBehaviour
         // A collider on layer 8 gives bit 256, and the test passes only when that bit is set in
         // unitsLayer.
         if ((1 << other.gameObject.layer & unitsLayer) != 0)
-            Overlapping = ++overlappedUnits > 0;
+            overlappedUnits++;
     }
 
     private void OnTriggerExit(Collider other)
     {
         if ((1 << other.gameObject.layer & unitsLayer) != 0)
-            Overlapping = --overlappedUnits > 0;
+            overlappedUnits--;
     }
 }

@@ -46,11 +46,11 @@ public class CameraRig : MonoBehaviour
 
         // Each puller adds position times weight, so a weight of 2 pulls twice as hard as a weight
         // of 1. A destroyed target pulls from where it was last seen while it fades out.
-        foreach (CameraPuller target in pullers)
+        foreach (CameraPuller puller in pullers)
         {
-            if (target.target != null) target.position = target.target.position;
-            centroid += target.position * target.weight;
-            totalWeight += target.weight;
+            if (puller.target != null) puller.position = puller.target.position;
+            centroid += puller.position * puller.weight;
+            totalWeight += puller.weight;
         }
 
         // Cursor position on floor

@@ -86,7 +86,7 @@ public class GameManager : MonoBehaviour
 
         currentLevelProfile = profiles[currentLevelIndex];
 
-        var map = Instantiate(currentLevelProfile.mapPrefab);
+        Instantiate(currentLevelProfile.mapPrefab);
         Credits = currentLevelProfile.startingCredits;
         creditsLabel.text = $"${Credits}";
 
@@ -278,7 +278,7 @@ public class GameManager : MonoBehaviour
                         group.enemy,
                         group.count,
                         group.delayBetweenSpawns,
-                        @group.GetPathAsSpline()
+                        group.GetPathAsSpline()
                     )
                 )
             );

@@ -21,10 +21,9 @@ public struct EnemyGroup : IEquatable<EnemyGroup>
 
     public override bool Equals(object obj)
     {
-        if (obj is EnemyGroup)
+        if (obj is EnemyGroup other)
         {
-            EnemyGroup o = (EnemyGroup)obj;
-            return Equals(o);
+            return Equals(other);
         }
         return false;
     }

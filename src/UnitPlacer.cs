@@ -41,7 +41,7 @@ public class UnitPlacer : MonoBehaviour
         Instance.items.ForEach(x => Instance.itemImages.Add(x.icon.GetComponent<Image>()));
         Instance.mainCamera = Camera.main;
 
-        Instance.items.ForEach(all => all.icon.gameObject.SetActive(false));
+        Instance.items.ForEach(x => x.icon.gameObject.SetActive(false));
         // Only units listed in the level profile are shown; indices must be in range of items.
         GameManager.Profile.units.ForEach(x => Instance.items[x].icon.gameObject.SetActive(true));
     }

@@ -96,17 +96,17 @@ public class Projectile : MonoBehaviour
     private Vector3 CalculateBallisticVelocity(Vector3 start, Vector3 target, float launchSpeed, bool highArc)
     {
         Vector3 toTarget = target - start;
-        Vector3 toTargetXZ = new Vector3(toTarget.x, 0,		toTarget.z	);
-        float xzDistance   =       toTargetXZ.magnitude		;
-        float yDistance    =       toTarget.y	 				;
-        float v2           =       launchSpeed * launchSpeed	;
+        Vector3 toTargetXZ = new Vector3(toTarget.x, 0, toTarget.z);
+        float xzDistance = toTargetXZ.magnitude;
+        float yDistance = toTarget.y;
+        float v2 = launchSpeed * launchSpeed;
 
         // if the target is very close - launch straight up/down
         if (xzDistance < 0.0001f)
         {
-            if (yDistance > 0) return Vector3.up	* launchSpeed;
-            else return toTarget.normalized			* launchSpeed;
-        }		
+            if (yDistance > 0) return Vector3.up * launchSpeed;
+            else return toTarget.normalized * launchSpeed;
+        }
 
         // This is the discriminant of the launch-angle equation; a negative value means
         // launchSpeed cannot reach the target.
